@@ -1,0 +1,7 @@
+namespace Lorvalor.Client.Modules.ClientInterface.Schedule
+{
+    public interface ILogicalCompositeItem
+    {
+        ILogical Item { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Lorvalor.Client.Modules.ClientInterface.Schedule
+{
+    public delegate void VolumeHandler(bool mute);
+}
