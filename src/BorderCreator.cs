@@ -51,6 +51,7 @@ namespace Lorvalor.Client.Modules.ClientInterface
                 retVal.Margin = new Thickness(settings.Left.Margin, settings.Top.Margin, settings.Right.Margin, settings.Bottom.Margin);
                 retVal.Padding = new Thickness(settings.Left.Padding, settings.Top.Padding, settings.Right.Padding, settings.Bottom.Padding);
                 retVal.CornerRadius = new CornerRadius(settings.Left.CornerRadius, settings.Top.CornerRadius, settings.Right.CornerRadius, settings.Bottom.CornerRadius);
+                retVal.BorderThickness = new Thickness(settings.Left.Thickness, settings.Top.Thickness, settings.Right.Thickness, settings.Bottom.Thickness);
 
                 return retVal;
             }

@@ -35,22 +35,22 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
         /// Pokud je jako vstup null vraci se content null => vraceni viditelneho nejakeho nahradniho obsahu
         /// </summary>
         /// <param name="containerSize">Velikost celeho vizualniho prostoru</param>
-        /// <param name="nonstop">Pokud je true tak obsah jede porad dokola (nonstop mod)</param>
+        /// <param name="playLooped">Pokud je true tak obsah jede porad dokola (nonstop mod)</param>
         [Revised(RevisionCondition.MeetsM12,Author.VK,"2016-07-20")]
-        public PreparedContent<T> Convert(IContentStructureSettings<T> sett, Size containerSize, bool nonstop)
+        public PreparedContent<T> Convert(IContentStructureSettings<T> sett, Size containerSize, bool playLooped = false)
         {
             if (sett == null)
             {
                 var cont = _prepareContent(new ContentInputs<T>(null, containerSize));
 
-                return new PreparedContent<T>(null, cont, null, Logger, false, nonstop);
+                return new PreparedContent<T>(null, cont, null, Logger, false, playLooped);
             }
 
             IContent staticContent = null;
             if (sett.StaticContent!=null)
             {
                 ContentStructureConverter<T> cc = new ContentStructureConverter<T>(_prepareContent, Logger);
-                var tmp = cc.Convert(sett.StaticContent.Content, containerSize, nonstop);
+                var tmp = cc.Convert(sett.StaticContent.Content, containerSize, playLooped);
                 if (tmp != null)
                 {
                     staticContent = tmp.Content;
@@ -73,7 +73,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                         var sch = ScheduleCreator.Instance.GetLocalMediaPlatylist(simple as SimpleContent<MediumSettings>, Logger) as ISchedule<T>;
                         if (sch != null)
                         {
-                            preparedContent = Convert_PreparedContentFromSchedule(sch, containerSize, staticContent, nonstop);
+                            preparedContent = Convert_PreparedContentFromSchedule(sch, containerSize, staticContent, playLooped);
                         }
                     });
 
@@ -83,7 +83,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                 {
                     var cont = _prepareContent(new ContentInputs<T>(simple, containerSize));
 
-                    return new PreparedContent<T>(simple, cont, staticContent, Logger, false, nonstop);
+                    return new PreparedContent<T>(simple, cont, staticContent, Logger, false, playLooped);
                 }
             }
 
@@ -98,7 +98,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                     tplControl = new TemplateController<T>(tpl, _prepareContent, Logger);
                 });
 
-                return new PreparedContent<T>(tpl, tplControl, staticContent, Logger,false,nonstop);
+                return new PreparedContent<T>(tpl, tplControl, staticContent, Logger,false,playLooped);
             }
 
             if (sett is ScheduleSettings<T>)
@@ -108,7 +108,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                 Application.Current.Dispatcher.CheckedInvoke(() =>
                 {
                     var sched = ScheduleCreator.Instance.GetPlaylist((ScheduleSettings<T>) sett);
-                    preparedContent = Convert_PreparedContentFromSchedule(sched, containerSize, staticContent, nonstop);
+                    preparedContent = Convert_PreparedContentFromSchedule(sched, containerSize, staticContent, playLooped);
                 });
 
                 return preparedContent;

@@ -12,7 +12,6 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
     using Lorvalor.Client.Configuration.Types;
     using Lorvalor.Client.Configuration.Types.Schedule;
     using Lorvalor.Client.Modules.ClientInterface.Exceptions;
-    using Lorvalor.Client.Modules.Interfaces.ClientInterface;
 
     #endregion
 
@@ -64,7 +63,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
             Cut = sett.Cut;
             
             // translate to shedulable
-            var list = PlaylistContent.Select(li => new PlaylistItem { Id = li.Content.Id }).ToList();
+            var list = PlaylistContent.Select(CreatePlaylistItem).ToList();
 
             // engage the scheduler
             this.oldScheduler = new DynamicScheduler<PlaylistItem> { Schedule = list };

@@ -360,7 +360,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
         {
             get
             {
-                return this.constraints.Where(li => !li.CanScheduleNow).Select(li => li.NextScheduleValidHint).OrderBy(li => li).FirstOrDefault();
+                return this.constraints == null ? default(DateTime) : this.constraints.Where(li => !li.CanScheduleNow).Select(li => li.NextScheduleValidHint).OrderBy(li => li).FirstOrDefault();
             }
         }
 
@@ -375,7 +375,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
         /// </returns>
         public bool CanSchedule(DateTime dateTime)
         {
-            return this.constraints.Any(li => li.CanSchedule(dateTime));
+            return this.constraints == null || this.constraints.Any(li => li.CanSchedule(dateTime));
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Lorvalor.Client.Common.Exceptions;
 
 namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 {

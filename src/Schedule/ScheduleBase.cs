@@ -86,7 +86,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
             if (plan.IntervalDefinition.Type == TimeIntervalDefinition.TimeIntervalBaseType.Day) /* DAILY */
             {
-                var diffTotalDays = (plan.StartDate.Value - date).TotalDays;
+                var diffTotalDays = (date - plan.StartDate.Value).TotalDays;
                 var count = (int)(diffTotalDays / plan.IntervalDefinition.IntervalCount);
                 var rem = (int)diffTotalDays % plan.IntervalDefinition.IntervalCount;
                 if (rem == 0)
@@ -107,8 +107,8 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
             }
             else if (plan.IntervalDefinition.Type == TimeIntervalDefinition.TimeIntervalBaseType.Week) /* WEEKLY */
             {
-                var count = (int)((plan.StartDate.Value - date).TotalDays / 7) / plan.IntervalDefinition.IntervalCount;
-                var rem = (int)((plan.StartDate.Value - date).TotalDays / 7) % plan.IntervalDefinition.IntervalCount;
+                var count = (int)((date - plan.StartDate.Value).TotalDays / 7) / plan.IntervalDefinition.IntervalCount;
+                var rem = (int)((date - plan.StartDate.Value).TotalDays / 7) % plan.IntervalDefinition.IntervalCount;
                 if (rem == 0)
                 {
                     if ((plan.IntervalDefinition.ExtraInfo != null && plan.IntervalDefinition.ExtraInfo != string.Empty

@@ -7,12 +7,13 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 {
     public class ShufflePlaylist<T> : SequencePlaylist<T> where T:IContentSettings
     {
-        public ShufflePlaylist(ScheduleSettings<T> settings)
+        public ShufflePlaylist(ShufflePlaylistSettings<T> settings)
             : base(settings)
         {
             var random = new Random();
 
-            this.Items = Items.OrderBy(i => random.Next());
+            this.PlaylistContent = PlaylistContent.OrderBy(i => random.Next()).ToList();
+            Reset();
         }
        
     }

@@ -6,13 +6,11 @@ using System.Windows.Controls;
 using Lorvalor.Client.Common;
 using Lorvalor.Client.Common.Attributes;
 using Lorvalor.Client.Common.Attributes.Enums;
-using Lorvalor.Client.Common.Exceptions;
 using Lorvalor.Client.Common.Utils;
 using Lorvalor.Client.Configuration.Interfaces;
 using Lorvalor.Client.Configuration.Types;
 using Lorvalor.Client.Configuration.Types.Log;
 using Lorvalor.Client.Configuration.Types.Media;
-using Lorvalor.Client.Configuration.Types.Privileges;
 using Lorvalor.Client.Configuration.Types.Settings;
 using Lorvalor.Client.Modules.ClientInterface.Content;
 using Lorvalor.Client.Modules.Events;
@@ -20,7 +18,6 @@ using Lorvalor.Client.Modules.Events.Events;
 using Lorvalor.Client.Modules.Interfaces.Base;
 using Lorvalor.Client.Modules.Interfaces.Base.Content;
 using Lorvalor.Client.Modules.Interfaces.Base.Interfaces;
-using Encryption = Lorvalor.Client.Configuration.Types.Communication_Interfaces.Encryption;
 
 // ReSharper disable RedundantUsingDirective
 using System.Reactive;

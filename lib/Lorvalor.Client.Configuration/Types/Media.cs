@@ -1,0 +1,9 @@
+namespace Lorvalor.Client.Configuration.Types.Media
+{
+    public enum MediaKind
+    {
+        Image,
+        Video,
+        Audio
+    }
+}
