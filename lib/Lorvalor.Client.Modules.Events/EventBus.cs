@@ -22,6 +22,10 @@ namespace Lorvalor.Client.Modules.Events
 
         private readonly Dictionary<Type, List<Delegate>> _subscribers = new Dictionary<Type, List<Delegate>>();
 
+        private EventBus()
+        {
+        }
+
         public void SubscribeToEvent<TEvent>(SubscribingModules modules, Action<TEvent> handler)
         {
             lock (_subscribers)

@@ -21,10 +21,5 @@ namespace Lorvalor.Client.Common.Types.Modern
         {
             return filePath?.Path;
         }
-
-        public override string ToString()
-        {
-            return Path;
-        }
     }
 }
