@@ -39,18 +39,19 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
         [Revised(RevisionCondition.MeetsM12,Author.VK,"2016-07-20")]
         public PreparedContent<T> Convert(IContentStructureSettings<T> sett, Size containerSize, bool playLooped = false)
         {
+            var nonstop = playLooped;
             if (sett == null)
             {
                 var cont = _prepareContent(new ContentInputs<T>(null, containerSize));
 
-                return new PreparedContent<T>(null, cont, null, Logger, false, playLooped);
+                return new PreparedContent<T>(null, cont, null, Logger, false, nonstop);
             }
 
             IContent staticContent = null;
             if (sett.StaticContent!=null)
             {
                 ContentStructureConverter<T> cc = new ContentStructureConverter<T>(_prepareContent, Logger);
-                var tmp = cc.Convert(sett.StaticContent.Content, containerSize, playLooped);
+                var tmp = cc.Convert(sett.StaticContent.Content, containerSize, nonstop);
                 if (tmp != null)
                 {
                     staticContent = tmp.Content;
@@ -73,7 +74,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                         var sch = ScheduleCreator.Instance.GetLocalMediaPlatylist(simple as SimpleContent<MediumSettings>, Logger) as ISchedule<T>;
                         if (sch != null)
                         {
-                            preparedContent = Convert_PreparedContentFromSchedule(sch, containerSize, staticContent, playLooped);
+                            preparedContent = Convert_PreparedContentFromSchedule(sch, containerSize, staticContent, nonstop);
                         }
                     });
 
@@ -83,7 +84,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                 {
                     var cont = _prepareContent(new ContentInputs<T>(simple, containerSize));
 
-                    return new PreparedContent<T>(simple, cont, staticContent, Logger, false, playLooped);
+                    return new PreparedContent<T>(simple, cont, staticContent, Logger, false, nonstop);
                 }
             }
 
@@ -98,7 +99,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                     tplControl = new TemplateController<T>(tpl, _prepareContent, Logger);
                 });
 
-                return new PreparedContent<T>(tpl, tplControl, staticContent, Logger,false,playLooped);
+                return new PreparedContent<T>(tpl, tplControl, staticContent, Logger,false,nonstop);
             }
 
             if (sett is ScheduleSettings<T>)
@@ -108,7 +109,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                 Application.Current.Dispatcher.CheckedInvoke(() =>
                 {
                     var sched = ScheduleCreator.Instance.GetPlaylist((ScheduleSettings<T>) sett);
-                    preparedContent = Convert_PreparedContentFromSchedule(sched, containerSize, staticContent, playLooped);
+                    preparedContent = Convert_PreparedContentFromSchedule(sched, containerSize, staticContent, nonstop);
                 });
 
                 return preparedContent;
