@@ -26,7 +26,6 @@ namespace Lorvalor.Client.Modules.Interfaces.Base
         private HashSet<int> _notReady;
         private int _signals;
         private Timer _timer;
-        private bool _started;
         private bool _paused;
         private bool _ended;
 
@@ -58,7 +57,7 @@ namespace Lorvalor.Client.Modules.Interfaces.Base
                     if (_paused == value)
                         return;
                     _paused = value;
-                    if (_started && !_ended)
+                    if (_timer != null && !_ended)
                         ApplyPause();
                 }
             }
@@ -73,7 +72,6 @@ namespace Lorvalor.Client.Modules.Interfaces.Base
         {
             lock (_lock)
             {
-                _started = true;
                 _notReady = new HashSet<int>(Enumerable.Range(0, readyObs.Count));
                 _timer = new Timer(_ => End());
                 for (var i = 0; i < readyObs.Count; i++)
