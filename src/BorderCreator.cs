@@ -38,10 +38,10 @@ namespace Lorvalor.Client.Modules.ClientInterface
                 Border retVal = new Border();
                 var backgroundBrush = BrushCreator.Instance.CreateBrush(background, contentSize);
                 retVal.Background = backgroundBrush;
+                retVal.Opacity = 1.0 - transparency;
 
                 if (settings == null) return retVal;
 
-                retVal.Opacity = 1.0 - transparency;
                 retVal.BorderBrush = BrushCreator.Instance.CreateBrush(settings.BorderBrush, contentSize);
                 if (settings.Left == null) settings = new BorderSettings(new BorderSide(0), settings.Right, settings.Top, settings.Bottom, settings.BorderBrush);
                 if (settings.Right == null) settings = new BorderSettings(settings.Left, new BorderSide(0), settings.Top, settings.Bottom, settings.BorderBrush);

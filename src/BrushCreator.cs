@@ -47,6 +47,7 @@ namespace Lorvalor.Client.Modules.ClientInterface
                 case RadialGradientBrushSettings s:
                     return new RadialGradientBrush()
                     {
+                        Center = s.Center,
                         GradientOrigin = s.Center,
                         GradientStops = new GradientStopCollection(s.GradientColorPoints.Select(kv => new GradientStop(kv.Value.Color, kv.Key))),
                         Opacity = 1.0 - s.Transparency

@@ -108,6 +108,42 @@ namespace Lorvalor.Client.Modules.ClientInterface.Tests
         }
 
         [Fact]
+        public void DynamicEndsWhenItsLastItemLeavesItsMediaPlan()
+        {
+            var plan = new MediaPlan { StartDate = DateTime.Now.AddDays(-1), EndDate = DateTime.Now.AddDays(1) };
+            var playlist = Dynamic(Dynamic("a", 20, 0, new List<MediaPlan> { plan }));
+            var finished = 0;
+            playlist.playlistFinishedObs().Subscribe(_ => finished++);
+
+            plan.EndDate = DateTime.Now.AddHours(-1);
+            Assert.Equal(new[] { "a", "a" }, Take(playlist, 2));
+
+            Assert.Null(playlist.CurrentContent);
+            Assert.Equal(1, finished);
+        }
+
+        private class Job : IScheduleItem
+        {
+            public string Id { get; set; }
+            public TimeSpan ScheduleTime => TimeSpan.FromSeconds(10);
+            public TimeSpan SchedulePeriod => TimeSpan.FromSeconds(20);
+            public IScheduleConstraint ScheduleConstraint { get; set; }
+            public int SchedulePriority => 0;
+        }
+
+        [Fact]
+        public void SchedulerTakesNoConstraintAsAlwaysAndNeverAsNever()
+        {
+            var scheduler = new DynamicScheduler<Job>
+            {
+                Schedule = new List<Job> { new Job { Id = "free" }, new Job { Id = "never", ScheduleConstraint = DayTimeConstraint.Never } }
+            };
+            scheduler.Reset();
+
+            Assert.Equal(new[] { "free", "free", "free" }, Enumerable.Range(0, 3).Select(_ => scheduler.ScheduleNext().Id));
+        }
+
+        [Fact]
         public void DynamicSchedulesNoItemOutsideItsMediaPlan()
         {
             var played = Take(Dynamic(Dynamic("a", 20, 0, NOW), Dynamic("later", 20, 0, TOMORROW), Dynamic("b", 20)), 12);

@@ -36,6 +36,15 @@ namespace Lorvalor.Client.Modules.Events
             }
         }
 
+        public void UnsubscribeFromEvent<TEvent>(Action<TEvent> handler)
+        {
+            lock (_subscribers)
+            {
+                if (_subscribers.TryGetValue(typeof(TEvent), out var handlers))
+                    handlers.Remove(handler);
+            }
+        }
+
         public void PublishEvent<TEvent>(TEvent ev)
         {
             Action<TEvent>[] handlers;

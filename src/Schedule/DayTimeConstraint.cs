@@ -35,7 +35,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
         public static DayTimeConstraint Never
         {
-            get { return new DayTimeConstraint(); }
+            get { return new DayTimeConstraint(null, plan => false, plan => DateTime.MaxValue); }
         }
 
 

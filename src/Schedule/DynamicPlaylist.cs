@@ -144,6 +144,13 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                 var id = next.Id;
                 NextContent = PlaylistContent.First(dcs => dcs.Content.Id == id).Content;
             }
+            else
+            {
+                NextContent = null;
+            }
+
+            if (CurrentContent == null)
+                playlistFinishedSubj.OnNext(new Unit());
         }
 
         public void Reset() {

@@ -91,7 +91,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                 var rem = (int)diffTotalDays % plan.IntervalDefinition.IntervalCount;
                 if (rem == 0)
                 {
-                    if (!plan.IntervalDefinition.ExtraInfo.ToUpper().Equals("NO") && !plan.IntervalDefinition.ExtraInfo.Equals(string.Empty)
+                    if (plan.IntervalDefinition.ExtraInfo != null && !plan.IntervalDefinition.ExtraInfo.ToUpper().Equals("NO") && !plan.IntervalDefinition.ExtraInfo.Equals(string.Empty)
                         && count >= int.Parse(plan.IntervalDefinition.ExtraInfo)) return false;
 
                     var needDateTime = new DateTime(
@@ -156,7 +156,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                             int number = (int)plan.IntervalDefinition.DayOrderNumber;
                             int counter = 0;
                             var needDateTime = plan.StartDate.Value;
-                            var needDateTimeEnd = plan.EndDate.Value;
+                            var needDateTimeEnd = needDateTime;
                             for (int i = 1; i <= DateTime.DaysInMonth(date.Year, date.Month); i++)
                             {
                                 var tempDate = new DateTime(date.Year, date.Month, i);
@@ -188,7 +188,8 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
         protected DateTime NextScheduleDateTime(List<MediaPlan> plans)
         {
-            return plans.Min(p => NextScheduleDateTime(p));
+            // A child plan, an exhausted plan and one with no next time give the default date: none of them is a next time.
+            return plans.Select(p => NextScheduleDateTime(p)).Where(d => d != new DateTime()).DefaultIfEmpty(DateTime.MaxValue).Min();
         }
 
         protected DateTime NextScheduleDateTime(MediaPlan plan)
@@ -223,12 +224,12 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
             if (plan.IntervalDefinition.Type == TimeIntervalDefinition.TimeIntervalBaseType.Day) /* DAILY */
             {
-                double diffTotalDays = (plan.StartDate.Value - date).TotalDays;
+                double diffTotalDays = (date.Date - plan.StartDate.Value.Date).TotalDays;
                 double count = diffTotalDays / plan.IntervalDefinition.IntervalCount;
                 double rem = diffTotalDays % plan.IntervalDefinition.IntervalCount;
                 if (rem == 0)
                 {
-                    if (!plan.IntervalDefinition.ExtraInfo.ToUpper().Equals("NO") && !plan.IntervalDefinition.ExtraInfo.Equals(string.Empty)
+                    if (plan.IntervalDefinition.ExtraInfo != null && !plan.IntervalDefinition.ExtraInfo.ToUpper().Equals("NO") && !plan.IntervalDefinition.ExtraInfo.Equals(string.Empty)
                         && count >= int.Parse(plan.IntervalDefinition.ExtraInfo))
                         return new DateTime();
 
@@ -263,8 +264,8 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
             }
             else if (plan.IntervalDefinition.Type == TimeIntervalDefinition.TimeIntervalBaseType.Week) /* WEEKLY */
             {
-                var count = (int)((plan.StartDate.Value - date).TotalDays / 7) / plan.IntervalDefinition.IntervalCount;
-                double rem = (int)((plan.StartDate.Value - date).TotalDays / 7) % plan.IntervalDefinition.IntervalCount;
+                var count = (int)((date - plan.StartDate.Value).TotalDays / 7) / plan.IntervalDefinition.IntervalCount;
+                double rem = (int)((date - plan.StartDate.Value).TotalDays / 7) % plan.IntervalDefinition.IntervalCount;
                 if (rem == 0)
                 {
                     if ((plan.IntervalDefinition.ExtraInfo != null && plan.IntervalDefinition.ExtraInfo != string.Empty
@@ -297,9 +298,9 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                             return needDateTime;
 
                         else
-                            return needDateTime.AddDays(plan.IntervalDefinition.IntervalCount * 7);
+                            return NextWeeklyDateTime(plan, needDateTime);
                     }
-
+                    return NextWeeklyDateTime(plan, date);
                 }
                 else
                 {
@@ -310,7 +311,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                         plan.StartDate.Value.Hour,
                         plan.StartDate.Value.Minute,
                         plan.StartDate.Value.Second);
-                    return needDateTime.AddDays(plan.IntervalDefinition.IntervalCount * 7 - rem);
+                    return NextWeeklyDateTime(plan, needDateTime);
                 }
             }
             else if (plan.IntervalDefinition.Type == TimeIntervalDefinition.TimeIntervalBaseType.Month) /* MONTHLY */
@@ -330,8 +331,9 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                             int day = (int)plan.IntervalDefinition.Day;
                             int number = (int)plan.IntervalDefinition.DayOrderNumber;
                             int counter = 0;
-                            var needDateTime = plan.StartDate.Value;
-                            var needDateTimeEnd = plan.EndDate.Value;
+                            // A month without the nth day gives the next month's first day.
+                            var needDateTime = new DateTime(date.Year, date.Month, 1).AddMonths(1);
+                            var needDateTimeEnd = needDateTime;
                             for (int i = 1; i <= DateTime.DaysInMonth(date.Year, date.Month); i++)
                             {
                                 var tempDate = new DateTime(date.Year, date.Month, i);
@@ -373,6 +375,24 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                         plan.StartDate.Value.Second);
                     return needDateTime.AddMonths((int)(plan.IntervalDefinition.IntervalCount - rem));
                 }
+            }
+            return new DateTime();
+        }
+
+        /// <summary>
+        /// The first day after date's, at the plan's time of day, that lies in a week of the
+        /// interval and is one of its affected days; the default date when there is none.
+        /// </summary>
+        private static DateTime NextWeeklyDateTime(MediaPlan plan, DateTime date)
+        {
+            var needDateTime = new DateTime(date.Year, date.Month, date.Day,
+                plan.StartDate.Value.Hour, plan.StartDate.Value.Minute, plan.StartDate.Value.Second);
+            for (int i = 1; i <= plan.IntervalDefinition.IntervalCount * 7; i++)
+            {
+                var day = needDateTime.AddDays(i);
+                if ((int)((day.Date - plan.StartDate.Value.Date).TotalDays / 7) % plan.IntervalDefinition.IntervalCount == 0
+                    && plan.IntervalDefinition.AffectedDays.Any(d => d.ToDayOfWeek() == day.DayOfWeek))
+                    return day;
             }
             return new DateTime();
         }

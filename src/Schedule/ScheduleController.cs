@@ -703,7 +703,8 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
 			if (_followingContentPreparationTask != null)
 			{
-				await _followingContentPreparationTask;
+				// WhenAny waits without rethrowing, so a faulted task reaches its branch below.
+				await Task.WhenAny(_followingContentPreparationTask);
 			}
 
 			lock (_moveToNextContentLock)
@@ -725,7 +726,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 					_followingContentPreparationTask = PrepareContentAsync(_schedule.NextContent);
 					_schedule.ItemPlayFinished(_schedule.CurrentContent);
 					// nema moc smysl, navazat to na stejnej watchdog
-					_followingContentPreparationTask.ContinueWith(_ => { MoveToNextContent(); });
+					_followingContentPreparationTask.ContinueWith(_ => { Dispatcher.CheckedInvoke(MoveToNextContent); });
 				}
 				else
 				{
@@ -805,7 +806,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
 			DEBUG("MoveToNextContentImpl: " + _followingContent?.ContentDetails?.Id);
 
-			if (_followingContent == _currentContent)
+			if (_followingContent != null && _followingContent == _currentContent)
 			{
 				_currentContent.Content.Stop();
 

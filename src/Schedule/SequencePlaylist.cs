@@ -53,6 +53,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
         internal SequencePlaylist(ScheduleSettings<T> sett)
             : base( sett )
         {
+            PlaylistContent = new List<IContentStructureSettings<T>>();
             Durable = sett.Durable;
             Cut = sett.Cut;
         }

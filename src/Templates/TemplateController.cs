@@ -167,6 +167,8 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
             }
 
             TemplateRegionsVisibility.Changed -= TemplateRegionsVisibilityOnChanged;
+            EventBus.Instance.UnsubscribeFromEvent<MediaElementStartEvent>(HandleStartingMediaElement);
+            EventBus.Instance.UnsubscribeFromEvent<MediaElementStopEvent>(HandleEndingMediaElement);
 
             if (PlayLengthHandler != null)
                 PlayLengthHandler.Unload();
@@ -213,7 +215,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
         {
             var isVisible = TemplateRegionsVisibility.IsVisible(region);
 
-            if(region.Display.IsVisible != isVisible)
+            if((region.Display.Visibility == Visibility.Visible) != isVisible)
             {
                 if (isVisible)
                 {

@@ -25,12 +25,12 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule.Transition
         #endregion           
 
         /// <summary>
-        /// Gives IsNewContentTopmost a false default, registered against FrameworkElement.
+        /// Gives IsNewContentTopmost a false default for the fade.
         /// </summary>
         static FadeTransition()
         {
             IsNewContentTopmostProperty
-              .OverrideMetadata(typeof (FrameworkElement),
+              .OverrideMetadata(typeof (FadeTransition),
               new FrameworkPropertyMetadata(false));
         }
 

@@ -66,10 +66,13 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule.Transition
         {
             if (_followingContent != null)
                 _followingContent.Child = null;
+            if (_activeContent != null)
+                _activeContent.Child = null;
 
             Children.Clear();
 
             _followingContent = null;
+            _activeContent = null;
         }
 
         void BeginTransition(TransitionBorder followingElement)
@@ -80,6 +83,9 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule.Transition
             if (transition == null)
                 throw new ArgumentNullException("Transition && TransitionSelector");
 
+            // A transition from the selector reports its end here too; each is subscribed once.
+            transition.TransitionCompleted -= TransitionOnTransitionCompleted;
+            transition.TransitionCompleted += TransitionOnTransitionCompleted;
             transition.BeginTransition(this, _activeContent, followingElement);
 
             _activeContent = followingElement;
