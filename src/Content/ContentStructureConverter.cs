@@ -35,11 +35,10 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
         /// Pokud je jako vstup null vraci se content null => vraceni viditelneho nejakeho nahradniho obsahu
         /// </summary>
         /// <param name="containerSize">Velikost celeho vizualniho prostoru</param>
-        /// <param name="playLooped">Pokud je true tak obsah jede porad dokola (nonstop mod)</param>
+        /// <param name="nonstop">Pokud je true tak obsah jede porad dokola (nonstop mod)</param>
         [Revised(RevisionCondition.MeetsM12,Author.VK,"2016-07-20")]
-        public PreparedContent<T> Convert(IContentStructureSettings<T> sett, Size containerSize, bool playLooped = false)
+        public PreparedContent<T> Convert(IContentStructureSettings<T> sett, Size containerSize, bool nonstop = false)
         {
-            var nonstop = playLooped;
             if (sett == null)
             {
                 var cont = _prepareContent(new ContentInputs<T>(null, containerSize));
@@ -50,11 +49,11 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
             IContent staticContent = null;
             if (sett.StaticContent!=null)
             {
-                ContentStructureConverter<T> cc = new ContentStructureConverter<T>(_prepareContent, Logger);
-                var tmp = cc.Convert(sett.StaticContent.Content, containerSize, nonstop);
-                if (tmp != null)
+                ContentStructureConverter<T> converter = new ContentStructureConverter<T>(_prepareContent, Logger);
+                var preparedStaticContent = converter.Convert(sett.StaticContent.Content, containerSize, nonstop);
+                if (preparedStaticContent != null)
                 {
-                    staticContent = tmp.Content;
+                    staticContent = preparedStaticContent.Content;
                 }
             }
 
@@ -129,7 +128,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
 
 
         private PreparedContent<T> Convert_PreparedContentFromSchedule(ISchedule<T> sched, Size containerSize,
-            IContent sttcCnt, bool nonstop)
+            IContent staticContent, bool nonstop)
         {
             ScheduleController<T> schControl;
 
@@ -158,7 +157,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Content
                 schControl = new ScheduleController<T>(sched, _prepareContent, Logger, containerSize);
             }
 
-            return new PreparedContent<T>(sched, schControl, sttcCnt, Logger, isExisting, nonstop);
+            return new PreparedContent<T>(sched, schControl, staticContent, Logger, isExisting, nonstop);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
     public class DynamicPlaylist<T> : ScheduleBase<T>, ISchedule<T>
         where T : IContentSettings
     {
-        private readonly DynamicScheduler<PlaylistItem> oldScheduler;
+        private readonly DynamicScheduler<PlaylistItem> scheduler;
 
         private List<DynamicContentSettings<T>> PlaylistContent { get; set; }
 
@@ -66,12 +66,12 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
             var list = PlaylistContent.Select(CreatePlaylistItem).ToList();
 
             // engage the scheduler
-            this.oldScheduler = new DynamicScheduler<PlaylistItem> { Schedule = list };
+            this.scheduler = new DynamicScheduler<PlaylistItem> { Schedule = list };
 
             // create first content
             try
             {
-                var id = oldScheduler.ScheduleNext().Id;
+                var id = scheduler.ScheduleNext().Id;
                 NextContent = PlaylistContent.First(dcs => dcs.Content.Id == id).Content;
                 // fire next track hint for first track
                 ItemPlayFinished(NextContent);
@@ -137,7 +137,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
             CurrentContent = NextContent;
 
             // fill the buffer
-            var next = oldScheduler.ScheduleNext();
+            var next = scheduler.ScheduleNext();
 
             if (next != null)
             {

@@ -115,16 +115,16 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                          && plan.IntervalDefinition.ExtraInfo.ToUpper() != "NO" && count >= int.Parse(plan.IntervalDefinition.ExtraInfo)))
                         return false;
 
-                    var istTag = false;
+                    var isAffectedDay = false;
                     plan.IntervalDefinition.AffectedDays.ForEach((day) =>
                     {
                         if (date.DayOfWeek == day.ToDayOfWeek())
                         {
-                            istTag = true;
+                            isAffectedDay = true;
                         }
                     });
 
-                    if (istTag)
+                    if (isAffectedDay)
                     {
                         var needDateTime = new DateTime(
                             date.Year,
@@ -272,16 +272,16 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                         && plan.IntervalDefinition.ExtraInfo.ToUpper() != "NO" && count >= int.Parse(plan.IntervalDefinition.ExtraInfo)))
                         return new DateTime();
 
-                    var istTag = false;
+                    var isAffectedDay = false;
                     plan.IntervalDefinition.AffectedDays.ForEach((day) =>
                     {
                         if (date.DayOfWeek == day.ToDayOfWeek())
                         {
-                            istTag = true;
+                            isAffectedDay = true;
                         }
                     });
 
-                    if (istTag)
+                    if (isAffectedDay)
                     {
                         var needDateTime = new DateTime(
                             date.Year,

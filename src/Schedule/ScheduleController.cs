@@ -482,14 +482,14 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 				// ze schedule bylo spusteno dostatecne dlouho.
 				// Jedine u play when ready schedule vyhlasime jako
 				// odehrane jiz nyni
-				bool wasDisposed = _schedule.Length != null && (_schedule.Length.EndType == PlayLength.ContentEndedType.WHEN_READY || _schedule.Length.EndType == PlayLength.ContentEndedType.READY_OR_DATE);
-				if (endedFromTimer || !wasDisposed)
+				bool endsWhenReady = _schedule.Length != null && (_schedule.Length.EndType == PlayLength.ContentEndedType.WHEN_READY || _schedule.Length.EndType == PlayLength.ContentEndedType.READY_OR_DATE);
+				if (endedFromTimer || !endsWhenReady)
 				{
 					_playingEndedSubj.OnNext(new Unit());
 				}
 
 				// pokud je schedule nonstop(durable nebo str.ready) resetujeho a pustimeznovu
-				if (wasDisposed || Nonstop)
+				if (endsWhenReady || Nonstop)
 				{
 					ScheduleRestart();
 				}
@@ -539,12 +539,12 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 				Task.Factory.StartNew(() =>
 				{
 					var id = _schedule?.Id ?? string.Empty;
-					var krok = MINIMAL_SCHEDULE_LENGTH - runLength.Value;
+					var penalty = MINIMAL_SCHEDULE_LENGTH - runLength.Value;
 					Logger.LogClientMsg(GetType(), LogType.INFO,
-						$"Delka behu schedule ID={id} byla pouze {runLength} a bude penalizovana {krok}.");
+						$"Delka behu schedule ID={id} byla pouze {runLength} a bude penalizovana {penalty}.");
 					_startTimestamp = null;
 					Dispatcher.CheckedInvoke(ResetAndPrepare);
-					Thread.Sleep(krok);
+					Thread.Sleep(penalty);
 					Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action) StartImpl);
 				});
 				return;

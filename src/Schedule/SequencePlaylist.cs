@@ -30,7 +30,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
         /// </summary>
         protected int _cursor;
 
-        private readonly Subject<System.Reactive.Unit> _playlistFinishedSubj = new Subject<Unit>();
+        private readonly Subject<Unit> _playlistFinishedSubj = new Subject<Unit>();
 
         public bool Durable { get; private set; }
         public int Cut { get; private set; }
@@ -114,40 +114,40 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
         }
 
         /// <summary>
-        /// Makes the first allowed item at or after newId current and the next allowed item after
+        /// Makes the first allowed item at or after index current and the next allowed item after
         /// it NextContent, null if there is none. Returns the index it stopped at, which is at
         /// least Count when no allowed item is left. Example: four items with item 1 disallowed,
         /// SetContent(1) skips to 2, makes item 2 current and item 3 next if allowed, and returns
         /// 2.
         /// </summary>
-        protected int SetContent(int newId)
+        protected int SetContent(int index)
         {
-            // An empty list leaves both properties untouched and returns newId unchanged.
+            // An empty list leaves both properties untouched and returns index unchanged.
             if ( PlaylistContent.Count <= 0 )
             {
-                return newId;
+                return index;
             }
 
-            var tmp = (IContentStructureSettings<T>)null;
+            IContentStructureSettings<T> current = null;
 
-            while (tmp == null)
+            while (current == null)
             {
-                if (PlaylistContent.Count <= newId)
+                if (PlaylistContent.Count <= index)
                 {
                     break;
                 }
 
-                if (CheckMediaPlanValidity(PlaylistContent[newId].MediaPlan))
-                    tmp = PlaylistContent[newId];
+                if (CheckMediaPlanValidity(PlaylistContent[index].MediaPlan))
+                    current = PlaylistContent[index];
                 else
-                    newId++;
+                    index++;
             }
 
-            var preview = (IContentStructureSettings<T>)null;
+            IContentStructureSettings<T> preview = null;
 
-            if (tmp != null)
+            if (current != null)
             {
-                int pos = newId + 1;
+                int pos = index + 1;
                 while (preview == null)
                 {
                     if (PlaylistContent.Count <= pos)
@@ -162,10 +162,10 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                 }
             }
 
-            CurrentContent = tmp;
+            CurrentContent = current;
             NextContent = preview;
 
-            return newId;
+            return index;
         }
         private bool CheckMediaPlanValidity(List<Lorvalor.Client.Configuration.Types.MediaPlan> mediaPlan)
         {

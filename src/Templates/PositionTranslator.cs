@@ -8,12 +8,12 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
     {
         internal static Rectangle GetAbsolutePosition(Size parentSize, double xPercent, double yPercent, double widthPercent, double heightPercent)
         {
-            var xx = (parentSize.Width * xPercent) / 100;
-            var yy = (parentSize.Height * yPercent) / 100;
-            var ww = (parentSize.Width * widthPercent) / 100;
-            var hh = (parentSize.Height * heightPercent) / 100;
+            var x = (parentSize.Width * xPercent) / 100;
+            var y = (parentSize.Height * yPercent) / 100;
+            var width = (parentSize.Width * widthPercent) / 100;
+            var height = (parentSize.Height * heightPercent) / 100;
             
-            return new Rectangle(xx, yy, ww, hh);
+            return new Rectangle(x, y, width, height);
         }
     }
 

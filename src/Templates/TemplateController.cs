@@ -39,7 +39,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
         private readonly Subject<Unit> _playingEndedSubj;
 
         private readonly Func<ContentInputs<T>, IContent> _prepareContentMethod;
-        private readonly object _secretContentLock;
+        private readonly object _hiddenContentLock;
         private readonly Template<T> _template;
         private readonly object _unloadLock;
 
@@ -129,7 +129,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
             Logger = logger;
             PlayLengthHandler = null;
             _unloadLock = new object();
-            _secretContentLock = new object();
+            _hiddenContentLock = new object();
             _activeElementsWithSound = new List<string>();
 
             TemplateRegionsVisibility.Changed += TemplateRegionsVisibilityOnChanged;
@@ -280,7 +280,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
                 {
                     var converter = new ContentStructureConverter<T>(_prepareContentMethod, Logger);
 
-                    var ready = converter.Convert(region.RegionContent, region.Size, playLooped: true);
+                    var ready = converter.Convert(region.RegionContent, region.Size, nonstop: true);
 
                     if (ready == null)
                         continue;
@@ -347,7 +347,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
             if (ev.Id.Contains("hiddenPlayer"))
                 return;
 
-            lock (_secretContentLock)
+            lock (_hiddenContentLock)
             {
                 if (!ev.HasSound || _activeElementsWithSound.Contains(ev.Id)) return;
 
@@ -363,7 +363,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
             if (ev.Id.Contains("hiddenPlayer"))
                 return;
 
-            lock (_secretContentLock)
+            lock (_hiddenContentLock)
             {
                 if (!_activeElementsWithSound.Contains(ev.Id)) return;
 

@@ -164,20 +164,20 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
         static TemplateRegionsVisibility()
         {
             VISIBILITIES = new Dictionary<string, bool>();
-            EventBus.Instance.SubscribeToEvent<TemplateRegionVisibilityEvent>(SubscribingModules.All, ChangeVisibilitity);
+            EventBus.Instance.SubscribeToEvent<TemplateRegionVisibilityEvent>(SubscribingModules.All, ChangeVisibility);
         }
 
-        private static void ChangeVisibilitity(TemplateRegionVisibilityEvent templateRegionVisibilityEvent)
+        private static void ChangeVisibility(TemplateRegionVisibilityEvent templateRegionVisibilityEvent)
         {
-            var Key = templateRegionVisibilityEvent.BlockName;
+            var key = templateRegionVisibilityEvent.BlockName;
             var value = templateRegionVisibilityEvent.IsVisible;
 
             lock (VISIBILITIES)
             {
-                if (!VISIBILITIES.ContainsKey(Key))
-                    VISIBILITIES.Add(Key, value);
+                if (!VISIBILITIES.ContainsKey(key))
+                    VISIBILITIES.Add(key, value);
                 else
-                    VISIBILITIES[Key] = value;
+                    VISIBILITIES[key] = value;
             }
 
             OnChanged();
