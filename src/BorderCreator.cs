@@ -36,8 +36,7 @@ namespace Lorvalor.Client.Modules.ClientInterface
             try
             {
                 Border retVal = new Border();
-                var backgroundBrush = BrushCreator.Instance.CreateBrush(background, contentSize);
-                retVal.Background = backgroundBrush;
+                retVal.Background = BrushCreator.Instance.CreateBrush(background, contentSize);
                 retVal.Opacity = 1.0 - transparency;
 
                 if (settings == null) return retVal;

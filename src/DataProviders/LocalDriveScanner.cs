@@ -83,9 +83,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
                 if (PatternMatches(_ignoredPatterns, name))
                     return;
 
-                var tmp = new FileInfo(filename);
-
-                _fileFoundCallback.Invoke(tmp);
+                _fileFoundCallback.Invoke(new FileInfo(filename));
             }
             catch (Exception exc)
             {

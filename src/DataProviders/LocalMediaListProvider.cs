@@ -257,7 +257,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
 
             var probe = new LocalDriveScanner(_requestedFileExtensions, _ignoredFileMasks, _scanDepthLimit,
                 info => list.Insert(info.LastWriteTime, info.FullName), _logger);
-            return _scannerTask = probe.ScanFolder(_path);
+            return probe.ScanFolder(_path);
         }
 
         private Task CreateSizeListAndRunScanner()
@@ -267,7 +267,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
 
             var probe = new LocalDriveScanner(_requestedFileExtensions, _ignoredFileMasks, _scanDepthLimit,
                 info => list.Insert(info.Length, info.FullName), _logger);
-            return _scannerTask = probe.ScanFolder(_path);
+            return probe.ScanFolder(_path);
         }
 
         private Task CreateRandomListAndRunScanner()
@@ -277,7 +277,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
             
             var probe = new LocalDriveScanner(_requestedFileExtensions, _ignoredFileMasks, _scanDepthLimit,
                 info => list.Insert(info.FullName), _logger);
-            return _scannerTask = probe.ScanFolder(_path);
+            return probe.ScanFolder(_path);
         }
     }
 }

@@ -141,8 +141,8 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
             else if (plan.IntervalDefinition.Type == TimeIntervalDefinition.TimeIntervalBaseType.Month) /* MONTHLY */
             {
                 var diff = plan.StartDate.Value.GetMonthsDifference(date);
-                var count = (int)(diff / plan.IntervalDefinition.IntervalCount);
-                var rem = (int)(diff % plan.IntervalDefinition.IntervalCount);
+                var count = diff / plan.IntervalDefinition.IntervalCount;
+                var rem = diff % plan.IntervalDefinition.IntervalCount;
                 if (rem == 0)
                 {
                     if ((plan.IntervalDefinition.ExtraInfo != null && plan.IntervalDefinition.ExtraInfo != string.Empty
@@ -360,7 +360,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                                 return needDateTime;
 
                             else
-                                return needDateTime.AddMonths((int)plan.IntervalDefinition.IntervalCount);
+                                return needDateTime.AddMonths(plan.IntervalDefinition.IntervalCount);
                         }
                     }
                 }

@@ -216,7 +216,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 		/// <summary>
 		/// How long after the launch of the content
 		/// </summary>
-		public TimeSpan PlayingTime => PlayLengthHandler != null ? PlayLengthHandler.RunningTime : TimeSpan.FromSeconds(0);
+		public TimeSpan PlayingTime => PlayLengthHandler != null ? PlayLengthHandler.RunningTime : TimeSpan.Zero;
 
 		private PlayLengthHandler PlayLengthHandler { get; set; }
 
@@ -532,8 +532,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
 		private void ScheduleRestart()
 		{
-			var now = DateTime.Now;
-			var runLength = now - _startTimestamp;
+			var runLength = DateTime.Now - _startTimestamp;
 			if (runLength.HasValue && runLength < MINIMAL_SCHEDULE_LENGTH)
 			{
 				Task.Factory.StartNew(() =>
@@ -658,7 +657,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 					_followingContent = retVal;
 				}
 
-				Dispatcher.Invoke((Action)(() =>
+				Dispatcher.Invoke(() =>
 				{
 					try
 					{
@@ -668,7 +667,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 					{
 						Logger.LogClientMsg(this, LogType.WARN, ex);
 					}
-				}));
+				});
 
 			}
 			catch (Exception ex)

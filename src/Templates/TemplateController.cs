@@ -115,7 +115,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
                 if (PlayLengthHandler != null)
                     return PlayLengthHandler.RunningTime;
 
-                return TimeSpan.FromSeconds(0);
+                return TimeSpan.Zero;
             }
         }
 
@@ -271,10 +271,9 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
             if (_template == null)
                 return;
 
-            var template = _template;
             _contents.Clear();
 
-            foreach (var region in template.Regions)
+            foreach (var region in _template.Regions)
             {
                 try
                 {

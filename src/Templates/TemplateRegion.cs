@@ -75,7 +75,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Templates
 
         public Size Size
         {
-            get { return (Size) Rectangle.Size; }
+            get { return Rectangle.Size; }
         }
 
 

@@ -106,9 +106,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule.Transition
             if (newContent != null)
                 SetZIndex(newContent, 10);
 
-            var tmp = TransitionCompleted;
-            if (tmp != null)
-                tmp(this, EventArgs.Empty);
+            TransitionCompleted?.Invoke(this, EventArgs.Empty);
         }
 
         public Transition Transition
