@@ -1,7 +1,7 @@
 /*
- * The host's part of the local-media job: builds the settings of a local-media medium for a
- * folder, has ScheduleCreator make its playlist, and prints the items in play order until the
- * playlist says it has finished.
+ * The host's part in playing a folder of local media: builds the settings of a local-media
+ * medium for a folder, has ScheduleCreator make its playlist, and prints the items in play order
+ * until the playlist says it has finished.
  * Usage: LocalMediaExample.exe FOLDER [Alphabetical|LastChange|Size|Random]
  */
 using System;

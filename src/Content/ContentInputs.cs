@@ -1,6 +1,5 @@
 /*
- * Pairs a SimpleContent settings object with a WPF Size; the shown code sets both only in the
- * constructor.
+ * Pairs a SimpleContent settings object with a WPF Size; both are set only in the constructor.
  */
 using Lorvalor.Client.Configuration.Interfaces;
 using System;
