@@ -30,7 +30,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
         {
             private readonly object _listLock = new object(); // lock object for thread safety: array + index
             private readonly T[] _list;
-            private volatile int _actualListTrail;
+            private volatile int _insertCount;
 
             private readonly Random _randomGenerator = new Random(DateTime.Now.Millisecond);
 
@@ -49,7 +49,7 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
                     // files: a third draws 0, 1 or 2; 2 is past the array, so the file is dropped,
                     // while 0 or 1 overwrites that slot. Each of n files thus ends up kept with
                     // probability capacity/n.
-                    var index = _randomGenerator.Next(_actualListTrail + 1);
+                    var index = _randomGenerator.Next(_insertCount + 1);
 
                     // With capacity 0 every index is out of range, so nothing is ever stored.
                     if (index >= _list.Length)
@@ -58,28 +58,28 @@ namespace Lorvalor.Client.Modules.ClientInterface.DataProviders
                     // Drawing the next free slot appends; otherwise the item at the drawn index
                     // moves to the free slot, while there is one, and the new item takes its
                     // place.
-                    if (index == _actualListTrail)
+                    if (index == _insertCount)
                     {
-                        _list[_actualListTrail] = value;
-                        _actualListTrail++;
+                        _list[_insertCount] = value;
+                        _insertCount++;
                     }
                     else
                     {
-                        if (_actualListTrail < _list.Length)
-                            _list[_actualListTrail] = _list[index];
+                        if (_insertCount < _list.Length)
+                            _list[_insertCount] = _list[index];
 
                         _list[index] = value;
 
                         // Counts every insert, so it grows past the array length once full;
                         // ToArray clamps it with Math.Min.
-                        _actualListTrail++;
+                        _insertCount++;
                     }
                 }
             }
 
             public T[] ToArray()
             {
-                var len = Math.Min(_list.Length, _actualListTrail);
+                var len = Math.Min(_list.Length, _insertCount);
 
                 if (len <= 0)
                     return new T[0];

@@ -63,10 +63,10 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
                 this.schedule = value;
                 this.items = this.schedule.Where(li => li.SchedulePeriod.CompareTo(TimeSpan.Zero) != 0).ToDictionary(li => li, li => new ItemInfo { Deadline = 0 });
 
-                var min = this.schedule.Where(li => li.ScheduleConstraint != null && !li.ScheduleConstraint.CanSchedule(DateTime.Now));
-                if (min != null && min.Count() != 0)
+                var notSchedulableNow = this.schedule.Where(li => li.ScheduleConstraint != null && !li.ScheduleConstraint.CanSchedule(DateTime.Now));
+                if (notSchedulableNow != null && notSchedulableNow.Count() != 0)
                 {
-                    nextMediaPlanChange = min.Min(li => li.ScheduleConstraint.NextScheduleValidHint);
+                    nextMediaPlanChange = notSchedulableNow.Min(li => li.ScheduleConstraint.NextScheduleValidHint);
                 }
             }
         }
@@ -176,10 +176,10 @@ namespace Lorvalor.Client.Modules.ClientInterface.Schedule
 
             this.nextMediaPlanChange = DateTime.MaxValue;
 
-            var min = this.schedule.Where(li => li.ScheduleConstraint != null && !li.ScheduleConstraint.CanSchedule(DateTime.Now));
-            if (min != null && min.Count() != 0)
+            var notSchedulableNow = this.schedule.Where(li => li.ScheduleConstraint != null && !li.ScheduleConstraint.CanSchedule(DateTime.Now));
+            if (notSchedulableNow != null && notSchedulableNow.Count() != 0)
             {
-                nextMediaPlanChange = min.Min(li => li.ScheduleConstraint.NextScheduleValidHint);
+                nextMediaPlanChange = notSchedulableNow.Min(li => li.ScheduleConstraint.NextScheduleValidHint);
             }
         }
 
